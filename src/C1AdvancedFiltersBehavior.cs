@@ -243,9 +243,9 @@ namespace C1.WPF.DataGrid.Filters
                 DataGridComboBoxTextFilter textfilter = new DataGridComboBoxTextFilter();
                 // The text filter gets the same lookup data. Typed text can then be matched
                 // against the displayed member instead of the stored key.
-                textfilter.SetBinding(DataGridComboBoxTextFilter.ItemsSourceProperty, cbcolumn, dg => dg.ItemsSource);
-                textfilter.SetBinding(DataGridComboBoxTextFilter.DisplayMemberPathProperty, cbcolumn, dg => dg.DisplayMemberPath);
-                textfilter.SetBinding(DataGridComboBoxTextFilter.ValueMemberPathProperty, cbcolumn, dg => dg.SelectedValuePath);
+                textfilter.SetBinding(DataGridComboBoxTextFilter.ItemsSourceProperty, cbcolumn, column => column.ItemsSource);
+                textfilter.SetBinding(DataGridComboBoxTextFilter.DisplayMemberPathProperty, cbcolumn, column => column.DisplayMemberPath);
+                textfilter.SetBinding(DataGridComboBoxTextFilter.ValueMemberPathProperty, cbcolumn, column => column.SelectedValuePath);
                 textfilter.SetBinding(Control.BackgroundProperty, AssociatedObject, dg => dg.Background);
                 textfilter.SetBinding(Control.ForegroundProperty, AssociatedObject, dg => dg.Foreground);
                 textfilter.SetBinding(Control.BorderBrushProperty, AssociatedObject, dg => dg.BorderBrush);
